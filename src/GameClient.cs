@@ -1,0 +1,175 @@
+using LiteNetLib;
+using LiteNetLib.Utils;
+using Packets;
+using System;
+using System.Linq;
+using UnityEngine;
+
+public class GameClient : MonoBehaviour, INetEventListener
+{
+    public const string ConnectionKey = "Release_v0.2";
+
+    public static GameClient Instance = null;
+
+    private NetManager client;
+    private NetSerializer NetSerializer;
+
+    public event Action OnConnected;
+    public event Action OnDisconnected;
+    public event Action OnStart;
+    public event Action<ServerFrame> OnFrame;
+    public event Action<ServerEnd> OnEnd;
+    public ServerMap Map { get; private set; }
+    public bool GameBegin { get; private set; } = false;
+    DateTime StartTime = DateTime.Now.AddYears(1);
+    public float TimeToStart => Mathf.Clamp((float)(StartTime - DateTime.Now).TotalSeconds, 0f, float.MaxValue);
+
+    PlayerInfo[] Players = new PlayerInfo[0];
+    public int PlayerCount => Players?.Length ?? 0;
+
+    public static GameClient MakeInstance()
+    {
+        if (Instance != null) Instance.Disconnect();
+        var inst = new GameObject("GameClient");
+        Instance = inst.AddComponent<GameClient>();
+        DontDestroyOnLoad(Instance);
+        return Instance;
+    }
+
+    public void Connect(string ip, int port)
+    {
+        client = new NetManager(this, ConnectionKey)
+        {
+            UpdateTime = 10
+        };
+
+        NetSerializer = new NetSerializer(1024);
+        Packet.Register(NetSerializer);
+        NetSerializer.SubscribeReusable<ServerPlayers, NetPeer>(OnPlayersUpdate);
+        NetSerializer.SubscribeReusable<ServerMap, NetPeer>(OnMapReceive);
+        NetSerializer.SubscribeReusable<ServerFrame, NetPeer>(OnFrameReceive);
+        NetSerializer.SubscribeReusable<ServerEnd, NetPeer>(OnServerEnd);
+        client.Start();
+
+        client.Connect(ip, port);
+    }
+
+    public void Disconnect()
+    {
+        if (Instance == null) return;
+        Debug.Log("Stopping client");
+        if (Map?.GameMode == Game.GameMode.Royale) FBAnalytics.Instance?.GameEnd();
+        else FBAnalytics.Instance?.GameEndEndless();
+
+        client.Stop();
+
+        OnDisconnected?.Invoke();
+        Instance = null;
+
+        Destroy(gameObject);
+    }
+
+    public string GetPlayerName(long userId)
+    {
+        return Players.Where(p => p.UserId == userId)
+            .Select(p => p.UserName)
+            .FirstOrDefault() ?? "UNKNOWN";
+    }
+
+    public void SendInput(Vector2 input, bool rise)
+    {
+        var peer = client?.GetFirstPeer();
+        if (peer == null || peer.ConnectionState != ConnectionState.Connected) return;
+
+        peer.Send(NetSerializer.Serialize(new ClientInput
+        {
+            MoveX = input.x,
+            MoveY = input.y,
+            Rise = rise
+        }), SendOptions.Unreliable);
+    }
+
+    public void SendSpawn()
+    {
+        var peer = client?.GetFirstPeer();
+        if (peer == null || peer.ConnectionState != ConnectionState.Connected) return;
+
+        peer.Send(NetSerializer.Serialize(new ClientSpawn()), SendOptions.ReliableUnordered);
+    }
+
+    void OnMapReceive(ServerMap map, NetPeer peer)
+    {
+        Map = map;
+        Debug.Log($"Connected to {peer.EndPoint.Host}:{peer.EndPoint.Port}");
+        FBAnalytics.Instance?.GameStart();
+        OnConnected?.Invoke();
+    }
+
+    void OnPlayersUpdate(ServerPlayers players, NetPeer peer)
+    {
+        StartTime = DateTime.Now.AddSeconds(players.WaitTime);
+        Players = players.Players;
+    }
+
+    void OnFrameReceive(ServerFrame frame, NetPeer peer)
+    {
+        if (!GameBegin)
+        {
+            Debug.Log($"Game started");
+            OnStart?.Invoke();
+        }
+
+        GameBegin = true;
+        OnFrame?.Invoke(frame);
+    }
+
+    private void OnServerEnd(ServerEnd end, NetPeer arg2)
+    {
+        OnEnd?.Invoke(end);
+        if (end.Rating > 0) Disconnect();
+    }
+
+    void Update()
+    {
+        client?.PollEvents();
+    }
+
+    private void OnApplicationQuit()
+    {
+        Disconnect();
+    }
+
+    public void OnPeerConnected(NetPeer peer)
+    {
+        Debug.Log($"OnPeerConnected: {peer.ConnectId}");
+
+        var conn = new ClientConnection
+        {
+            UserId = GameData.UserId,
+            UserKey = GameData.UserKey
+        };
+
+        peer.Send(NetSerializer.Serialize(conn), SendOptions.ReliableUnordered);
+    }
+
+    public void OnPeerDisconnected(NetPeer peer, DisconnectInfo disconnectInfo)
+    {
+        Debug.Log($"OnPeerDisconnected: {disconnectInfo.Reason}");
+        Disconnect();
+    }
+
+    public void OnNetworkError(NetEndPoint endPoint, int socketErrorCode)
+    {
+        Debug.Log($"OnNetworkError: {socketErrorCode}");
+        Disconnect();
+    }
+
+    public void OnNetworkReceive(NetPeer peer, NetDataReader reader)
+    {
+        NetSerializer.ReadAllPackets(reader, peer);
+    }
+
+    public void OnNetworkReceiveUnconnected(NetEndPoint remoteEndPoint, NetDataReader reader, UnconnectedMessageType messageType) { }
+
+    public void OnNetworkLatencyUpdate(NetPeer peer, int latency) { }
+}

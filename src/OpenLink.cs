@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class OpenLink : MonoBehaviour {
+	public string Link = string.Empty;
+
+	public void Open() {
+		Application.OpenURL(Link);
+	}
+}

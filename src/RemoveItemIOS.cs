@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RemoveItemIOS : MonoBehaviour
+{
+    private void Awake()
+    {
+        Destroy(this);
+    }
+}
