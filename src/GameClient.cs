@@ -3,6 +3,8 @@ using LiteNetLib.Utils;
 using Packets;
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 
 public class GameClient : MonoBehaviour, INetEventListener
@@ -12,7 +14,7 @@ public class GameClient : MonoBehaviour, INetEventListener
     public static GameClient Instance = null;
 
     private NetManager client;
-    private NetSerializer NetSerializer;
+    private NetPacketProcessor NetSerializer;
 
     public event Action OnConnected;
     public event Action OnDisconnected;
@@ -38,12 +40,12 @@ public class GameClient : MonoBehaviour, INetEventListener
 
     public void Connect(string ip, int port)
     {
-        client = new NetManager(this, ConnectionKey)
+        client = new NetManager(this)
         {
             UpdateTime = 10
         };
 
-        NetSerializer = new NetSerializer(1024);
+        NetSerializer = new NetPacketProcessor();
         Packet.Register(NetSerializer);
         NetSerializer.SubscribeReusable<ServerPlayers, NetPeer>(OnPlayersUpdate);
         NetSerializer.SubscribeReusable<ServerMap, NetPeer>(OnMapReceive);
@@ -51,7 +53,7 @@ public class GameClient : MonoBehaviour, INetEventListener
         NetSerializer.SubscribeReusable<ServerEnd, NetPeer>(OnServerEnd);
         client.Start();
 
-        client.Connect(ip, port);
+        client.Connect(ip, port, ConnectionKey);
     }
 
     public void Disconnect()
@@ -78,29 +80,36 @@ public class GameClient : MonoBehaviour, INetEventListener
 
     public void SendInput(Vector2 input, bool rise)
     {
-        var peer = client?.GetFirstPeer();
+        var peer = client?.FirstPeer;
         if (peer == null || peer.ConnectionState != ConnectionState.Connected) return;
 
-        peer.Send(NetSerializer.Serialize(new ClientInput
+        peer.Send(Serialize(new ClientInput
         {
             MoveX = input.x,
             MoveY = input.y,
             Rise = rise
-        }), SendOptions.Unreliable);
+        }), DeliveryMethod.Unreliable);
     }
 
     public void SendSpawn()
     {
-        var peer = client?.GetFirstPeer();
+        var peer = client?.FirstPeer;
         if (peer == null || peer.ConnectionState != ConnectionState.Connected) return;
 
-        peer.Send(NetSerializer.Serialize(new ClientSpawn()), SendOptions.ReliableUnordered);
+        peer.Send(Serialize(new ClientSpawn()), DeliveryMethod.ReliableUnordered);
+    }
+
+    NetDataWriter Serialize<T>(T packet) where T : class, new()
+    {
+        var writer = new NetDataWriter();
+        NetSerializer.Write(writer, packet);
+        return writer;
     }
 
     void OnMapReceive(ServerMap map, NetPeer peer)
     {
         Map = map;
-        Debug.Log($"Connected to {peer.EndPoint.Host}:{peer.EndPoint.Port}");
+        Debug.Log($"Connected to {peer.Address}:{peer.Port}");
         FBAnalytics.Instance?.GameStart();
         OnConnected?.Invoke();
     }
@@ -141,7 +150,7 @@ public class GameClient : MonoBehaviour, INetEventListener
 
     public void OnPeerConnected(NetPeer peer)
     {
-        Debug.Log($"OnPeerConnected: {peer.ConnectId}");
+        Debug.Log($"OnPeerConnected: {peer.Id}");
 
         var conn = new ClientConnection
         {
@@ -149,7 +158,7 @@ public class GameClient : MonoBehaviour, INetEventListener
             UserKey = GameData.UserKey
         };
 
-        peer.Send(NetSerializer.Serialize(conn), SendOptions.ReliableUnordered);
+        peer.Send(Serialize(conn), DeliveryMethod.ReliableUnordered);
     }
 
     public void OnPeerDisconnected(NetPeer peer, DisconnectInfo disconnectInfo)
@@ -158,18 +167,20 @@ public class GameClient : MonoBehaviour, INetEventListener
         Disconnect();
     }
 
-    public void OnNetworkError(NetEndPoint endPoint, int socketErrorCode)
+    public void OnNetworkError(IPEndPoint endPoint, SocketError socketErrorCode)
     {
         Debug.Log($"OnNetworkError: {socketErrorCode}");
         Disconnect();
     }
 
-    public void OnNetworkReceive(NetPeer peer, NetDataReader reader)
+    public void OnNetworkReceive(NetPeer peer, NetPacketReader reader, byte channel, DeliveryMethod deliveryMethod)
     {
         NetSerializer.ReadAllPackets(reader, peer);
     }
 
-    public void OnNetworkReceiveUnconnected(NetEndPoint remoteEndPoint, NetDataReader reader, UnconnectedMessageType messageType) { }
+    public void OnNetworkReceiveUnconnected(IPEndPoint remoteEndPoint, NetPacketReader reader, UnconnectedMessageType messageType) { }
 
     public void OnNetworkLatencyUpdate(NetPeer peer, int latency) { }
+
+    public void OnConnectionRequest(ConnectionRequest request) => request.Reject();
 }

@@ -7,7 +7,7 @@ using UnityEngine.Networking;
 
 public class MasterClient
 {
-    const string MasterUrl = "http://203.0.113.10:8856/";
+    static readonly string MasterUrl = Environment.GetEnvironmentVariable("MASTER_URL") ?? "http://203.0.113.10:8856/";
 
     UnityWebRequest MakeRequest(string url, string json)
     {
@@ -42,7 +42,7 @@ public class MasterClient
         }
     }
 
-    public IEnumerator GetUserStatus(long userId, Action<MasterReqResp.RespUserStatus> success, Action<string> error)
+    public IEnumerator GetUserStatus(long userId, Action<MasterReqResp.RespUserStatus> success, Action<string> error = null)
     {
         var request = new MasterReqResp.ReqUserStatus()
         {
@@ -72,7 +72,7 @@ public class MasterClient
         }
     }
 
-    public IEnumerator GetLeaderboard(int page, int count, Action<MasterReqResp.RespLeaderboard> success, Action<string> error)
+    public IEnumerator GetLeaderboard(int page, int count, Action<MasterReqResp.RespLeaderboard> success, Action<string> error = null)
     {
         var request = new MasterReqResp.ReqLeaderboard()
         {
@@ -150,7 +150,7 @@ public class MasterClient
         }
     }
 
-    public IEnumerator SkinInfo(long userId, long skinId, MasterReqResp.ReqSkinCommand command, Action<MasterReqResp.RespSkinInfo> success, Action<string> error)
+    public IEnumerator SkinInfo(long userId, long skinId, MasterReqResp.ReqSkinCommand command, Action<MasterReqResp.RespSkinInfo> success, Action<string> error = null)
     {
         var request = new MasterReqResp.ReqSkinInfo()
         {

@@ -14,7 +14,7 @@ public class MessageBox : MonoBehaviour {
 		anim = GetComponent<IUIAnim>();
 	}
 
-	public void ShowYesNo(string text, System.Action yes, System.Action no) {
+	public void ShowYesNo(string text, System.Action yes, System.Action no = null) {
 		MessageText.text = text;
 		aYes = yes;
 		aNo = no;

@@ -1,0 +1,7 @@
+public enum ApplySettingsType
+{
+	ShadowsSoft,
+	ShadowsHard,
+	Sound,
+	Music
+}

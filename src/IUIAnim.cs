@@ -1,0 +1,4 @@
+public interface IUIAnim
+{
+    void SetAnim(bool show);
+}
