@@ -66,6 +66,7 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() => transform is T t ? t : components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+		public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
 		public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
 	}
 
@@ -261,9 +262,10 @@ namespace UnityEngine
 
 		public static void Log(string message) => Logged?.Invoke(message);
 		public static void RegisterScene(string name, Action build) => scenes[name] = build;
-		public static IEnumerable<T> All<T>() => Objects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components)
+		public static IEnumerable<T> All<T>() => Objects.Where(g => !g.destroyed && !g.prefab && g.activeInHierarchy).SelectMany(g => g.components)
 			.Where(c => !c.destroyed && !c.dying).OfType<T>().ToList();
-		public static GameObject Find(string name) => Objects.LastOrDefault(g => !g.destroyed && g.name == name);
+		/// <summary>The object of that name; while a scene is built, of that scene or a prefab.</summary>
+		public static GameObject Find(string name) => Objects.LastOrDefault(g => !g.destroyed && g.name == name && (toWake == null || !Kept(g)));
 
 		public static void PressKey(KeyCode key) => Input.pressed.Add(key);
 		public static void SetAxis(string axis, float value) => Input.axes[axis] = value;
@@ -274,7 +276,6 @@ namespace UnityEngine
 		public static void MakePrefab(GameObject prefab)
 		{
 			prefab.prefab = true;
-			Objects.Remove(prefab);
 			foreach (var child in prefab.transform.children) MakePrefab(child.gameObject);
 		}
 

@@ -102,7 +102,8 @@ namespace UnityEngine.UI
 
 	public class Text : Graphic
 	{
-		public string text = string.Empty;
+		string value = string.Empty;
+		public string text { get => value; set => this.value = value ?? string.Empty; }
 	}
 
 	public class Image : Graphic
