@@ -20,7 +20,7 @@ public class JobTests
 	{
 		Register("Bob");
 		Menu(GameData.UserId, GameData.UserKey);
-		Until(() => Shown("MainMenuPanel"));
+		Until(() => ((RectTransform)Engine.Find("MainMenuPanel").transform).anchoredPosition.y == 0f);
 		Assert.Equal("Bob", Text("ProfileName"));
 		Assert.Equal("----", Text("MenuWorldPlace"));
 		Assert.Equal("0", Text("TotalGameCount"));
@@ -63,6 +63,7 @@ public class JobTests
 		Assert.Equal("Equipped", Text("BuyEquipText"));
 		shop.NextSkin();
 		Assert.Equal("Price: 100", Text("PriceText"));
+		Until(() => Engine.Find("Units0.SkinMeshes1").activeSelf);
 		shop.BuyOrEquip();
 		Until(() => Text("UserGoldText") == "G50");
 		Assert.Equal("Equip", Text("BuyEquipText"));
