@@ -1,7 +1,7 @@
 // The start: does Unity's part and no more. Loads the MainMenu scene, runs frames in real time,
 // hands the player's console commands to the scripts and prints what the screen shows.
 // Commands, one a line: Object.Method [argument] | Object = text | key Escape | axis Horizontal 1
-// | button Jump 1 | wait 3
+// | button Jump 1 | touch 300 200 1700 200 | wait 3
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -57,13 +57,15 @@ namespace Example
 					case "key": Engine.PressKey(Enum.Parse<KeyCode>(words[1])); return 0f;
 					case "axis": Engine.SetAxis(words[1], float.Parse(words[2], CultureInfo.InvariantCulture)); return 0f;
 					case "button": Engine.SetButton(words[1], words[2] != "0"); return 0f;
+					case "touch": Engine.SetTouches(Enumerable.Range(0, words.Length / 2).Select(i => new Touch { fingerId = i,
+						position = new Vector2(float.Parse(words[2 * i + 1], CultureInfo.InvariantCulture), float.Parse(words[2 * i + 2], CultureInfo.InvariantCulture)) }).ToArray()); return 0f;
 				}
 
-				var set = line.IndexOf(" = ", StringComparison.Ordinal);
+				var set = (line + " ").IndexOf(" = ", StringComparison.Ordinal);
 				if (set > 0)
 				{
 					var target = Engine.Find(line.Substring(0, set).Trim());
-					var text = line.Substring(set + 3);
+					var text = line.Substring(Math.Min(set + 3, line.Length));
 					if (target.GetComponent<InputField>() is InputField field) field.text = text;
 					else target.GetComponent<Toggle>().isOn = bool.Parse(text);
 					return 0f;
@@ -88,14 +90,23 @@ namespace Example
 			return 0f;
 		}
 
-		/// <summary>Prints each text that changed and each panel shown or hidden.</summary>
+		/// <summary>Prints each text that changed, each panel shown or hidden, where the camera, name tags and runes stand, and what ApplySettings applied.</summary>
 		static void PrintScreen()
 		{
 			foreach (var t in Engine.All<Text>()) Print(t, t.name + ": " + t.text.Replace("\n", " | "), t.text == "");
-			foreach (var t in Engine.All<TextMesh>()) Print(t, t.name + ": " + t.text, t.text == null);
+			foreach (var t in Engine.All<TextMesh>()) Print(t, t.name + ": " + t.text + " " + At(t), t.text == null);
+			foreach (var c in Engine.All<CameraManager>()) Print(c, c.name + " " + At(c), false);
+			var runes = Engine.All<Rune>().ToList();
+			foreach (var r in Seen.Keys.OfType<Rune>().Except(runes).ToList()) Seen.Remove(r);
+			foreach (var r in runes) Print(r, $"[Rune {At(r)}]", false);
+			foreach (var a in Engine.All<ApplySettings>())
+				Print(a, a.GetComponent<Light>() is Light l ? a.name + " shadows " + l.shadows : a.name + " volume " + a.GetComponent<AudioSource>().volume.ToString(CultureInfo.InvariantCulture), true);
 			foreach (var p in Engine.All<DefaulUiAnim>()) Print(p, $"[{p.name} {(p.Show ? "shown" : "hidden")}]", !p.Show);
 			foreach (var p in Engine.All<LoadingUiAnim>()) Print(p, $"[{p.name} {(p.Show ? "shown" : "hidden")}]", !p.Show);
 		}
+
+		/// <summary>The place on the ground, to a whole unit.</summary>
+		static string At(Component c) => $"at ({(int)MathF.Round(c.transform.position.x)}, {(int)MathF.Round(c.transform.position.z)})";
 
 		static void Print(object item, string line, bool blank)
 		{
