@@ -73,6 +73,20 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void ALeftFingerDraggedRightMovesAndARightFingerRises()
+	{
+		Register("Yul");
+		Match(Game.GameMode.Endless);
+		Until(() => GameClient.Instance.GameBegin);
+		Engine.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f) });
+		Frame();
+		Engine.SetTouches(new Touch { fingerId = 0, position = new Vector2(600f, 200f) }, new Touch { fingerId = 1, position = new Vector2(1700f, 200f) });
+		try { Until(() => Text("GameUIUnitsText") == "4/5" && Get<CameraManager>("CameraManager").transform.position.x > 1f); }
+		finally { Engine.SetTouches(); }
+		Assert.InRange(Get<CameraManager>("CameraManager").transform.position.z, -0.1f, 0.1f);
+	}
+
+	[Fact]
 	public void ResultsShowTheWorldPlaceChangeOrDotsWithoutRating()
 	{
 		Register("Wes");
