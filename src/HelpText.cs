@@ -49,6 +49,7 @@ public class HelpText : MonoBehaviour {
                 Text.color = HideColor;
                 yield return new WaitForSeconds(1f);
             }
+            yield return null;
         }
     }
 

@@ -4,6 +4,9 @@ public class RemoveItemIOS : MonoBehaviour
 {
     private void Awake()
     {
-        Destroy(this);
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+            Destroy(gameObject);
+        else
+            Destroy(this);
     }
 }

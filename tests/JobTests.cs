@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -95,6 +98,11 @@ public class JobTests
 		Until(() => Text("HelpText") != "");
 		var tips = Post<MasterReqResp.RespMessages>("messages", new MasterReqResp.ReqMessages { Lang = (int)SystemLanguage.English }).Messages;
 		Assert.Contains(Text("HelpText"), tips);
+
+		var messages = typeof(HelpText).GetField("Messages", BindingFlags.Static | BindingFlags.NonPublic);
+		messages.SetValue(null, new List<string>());
+		try { Assert.True(Task.Run(() => { Menu(); Frame(); }).Wait(10000), "an empty list of tips hangs the frame"); }
+		finally { messages.SetValue(null, null); }
 	}
 
 	[Fact]
@@ -293,5 +301,9 @@ public class JobTests
 		Assert.All(Get<ZoneAnimation>("Zone").images, i => Assert.True(i.color.a < 1f));
 		Assert.Equal(540f, Get<RectTransform>("LoadingPanel.UpPanel").anchoredPosition.y);
 		Assert.False(Get<Camera>("Minimap").enabled);
+
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		try { Menu(); Frame(); Assert.Null(Engine.Find("RemoveItemIOS")); }
+		finally { Application.platform = RuntimePlatform.LinuxPlayer; }
 	}
 }

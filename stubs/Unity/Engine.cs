@@ -187,10 +187,12 @@ namespace UnityEngine
 	}
 
 	public enum SystemLanguage { English = 10, Russian = 30 }
+	public enum RuntimePlatform { LinuxPlayer, IPhonePlayer }
 
 	public static class Application
 	{
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static bool isPlaying => true;
 		public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
 		public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
