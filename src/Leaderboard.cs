@@ -52,6 +52,8 @@ public class Leaderboard : MonoBehaviour
         }
         catch (Exception)
         {
+            if (Page == 0)
+                return;
             Page = 0;
             Requset();
         }

@@ -35,13 +35,15 @@ public class MessageBox : MonoBehaviour {
 
 	public void Yes() {
 		anim.SetAnim(false);
-		aYes?.Invoke();
+		var yes = aYes;
 		aYes = null;
+		yes?.Invoke();
 	}
 
 	public void No() {
 		anim.SetAnim(false);
-		aNo?.Invoke();
+		var no = aNo;
 		aNo = null;
+		no?.Invoke();
 	}
 }

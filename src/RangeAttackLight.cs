@@ -46,7 +46,7 @@ public class RangeAttackLight : MonoBehaviour
         var forward = (Quaternion.Euler(0, 90, 0) * (From.position - Target.position).normalized);
         for (int i = 0; i < PointCount; i++)
         {
-            var f = (float)i / PointCount;
+            var f = (float)i / (PointCount - 1);
             var power = Mathf.Sin(f * Mathf.PI) * progress;
             var origin = Vector3.Lerp(From.position, Target.position, f);
             origin += forward * (Mathf.PerlinNoise(f * Scale, Time.time * Speed) - 0.5f) * 2 * Power * power;
