@@ -53,7 +53,7 @@ public class GameUI : MonoBehaviour
         GameClient.Instance.OnFrame += Instance_OnFrame;
         GameClient.Instance.OnEnd += Instance_OnEnd;
         GameClient.Instance.OnDisconnected += Instance_OnDisconnected;
-        StatusTransform.anchoredPosition = ((byte) GameClient.Instance.Map.GameMode == 0
+        StatusTransform.anchoredPosition = (GameClient.Instance.Map.GameMode == Game.GameMode.Royale
             ? DefaultStatusPosition
             : FreeStatusPosition);
     }
