@@ -14,7 +14,7 @@ public class GameClient : MonoBehaviour, INetEventListener
     public static GameClient Instance = null;
 
     private NetManager client;
-    private NetPacketProcessor NetSerializer;
+    private NetPacketProcessor PacketProcessor;
 
     public event Action OnConnected;
     public event Action OnDisconnected;
@@ -45,12 +45,12 @@ public class GameClient : MonoBehaviour, INetEventListener
             UpdateTime = 10
         };
 
-        NetSerializer = new NetPacketProcessor();
-        Packet.Register(NetSerializer);
-        NetSerializer.SubscribeReusable<ServerPlayers, NetPeer>(OnPlayersUpdate);
-        NetSerializer.SubscribeReusable<ServerMap, NetPeer>(OnMapReceive);
-        NetSerializer.SubscribeReusable<ServerFrame, NetPeer>(OnFrameReceive);
-        NetSerializer.SubscribeReusable<ServerEnd, NetPeer>(OnServerEnd);
+        PacketProcessor = new NetPacketProcessor();
+        Packet.Register(PacketProcessor);
+        PacketProcessor.SubscribeReusable<ServerPlayers, NetPeer>(OnPlayersUpdate);
+        PacketProcessor.SubscribeReusable<ServerMap, NetPeer>(OnMapReceive);
+        PacketProcessor.SubscribeReusable<ServerFrame, NetPeer>(OnFrameReceive);
+        PacketProcessor.SubscribeReusable<ServerEnd, NetPeer>(OnServerEnd);
         client.Start();
 
         client.Connect(ip, port, ConnectionKey);
@@ -102,7 +102,7 @@ public class GameClient : MonoBehaviour, INetEventListener
     NetDataWriter Serialize<T>(T packet) where T : class, new()
     {
         var writer = new NetDataWriter();
-        NetSerializer.Write(writer, packet);
+        PacketProcessor.Write(writer, packet);
         return writer;
     }
 
@@ -175,7 +175,7 @@ public class GameClient : MonoBehaviour, INetEventListener
 
     public void OnNetworkReceive(NetPeer peer, NetPacketReader reader, byte channel, DeliveryMethod deliveryMethod)
     {
-        NetSerializer.ReadAllPackets(reader, peer);
+        PacketProcessor.ReadAllPackets(reader, peer);
     }
 
     public void OnNetworkReceiveUnconnected(IPEndPoint remoteEndPoint, NetPacketReader reader, UnconnectedMessageType messageType) { }
