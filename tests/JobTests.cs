@@ -11,7 +11,7 @@ using static Play;
 public class JobTests
 {
 	[Fact]
-	public void Job01_Register()
+	public void RegisterOpensTheMainMenu()
 	{
 		Register("Ann");
 		Assert.True(GameData.UserId > 0);
@@ -19,7 +19,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job02_Profile()
+	public void ProfileShowsTheUserStatus()
 	{
 		Register("Bob");
 		Menu(GameData.UserId, GameData.UserKey);
@@ -30,7 +30,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job03_FindGame()
+	public void FindGameJoinsAMatch()
 	{
 		Register("Cid");
 		Match(Game.GameMode.Royale, true);
@@ -41,7 +41,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job04_Leaderboard()
+	public void LeaderboardHighlightsOwnNameAndTurnsPages()
 	{
 		Register("Dan");
 		var board = Get<Leaderboard>("Leaderboard");
@@ -56,7 +56,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job05_SkinShop()
+	public void SkinShopBuysAndEquipsASkin()
 	{
 		Register("Eve");
 		var shop = Get<SkinManager>("SkinManager");
@@ -75,7 +75,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job06_RestoreAccount()
+	public void RestoreBringsBackTheAccount()
 	{
 		Register("Fay");
 		long id = GameData.UserId;
@@ -92,7 +92,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job07_Tips()
+	public void TipsCycleTheMastersMessages()
 	{
 		Menu();
 		Until(() => Text("HelpText") != "");
@@ -106,7 +106,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job08_Settings()
+	public void SettingsApplyToLightsAndAudio()
 	{
 		Menu();
 		Frame();
@@ -121,7 +121,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job09_WaitingRoom()
+	public void WaitingRoomCountsDownAndCountsPlayers()
 	{
 		Register("Gus");
 		Match(Game.GameMode.Royale);
@@ -131,7 +131,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job10_InputAndRise()
+	public void InputMovesAndRises()
 	{
 		Register("Hal");
 		Match(Game.GameMode.Endless);
@@ -146,7 +146,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job11_Hud()
+	public void HudShowsUnitsPlayersCooldownAndTime()
 	{
 		Register("Ida");
 		Match(Game.GameMode.Royale);
@@ -160,7 +160,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job12_CameraAndRiseCircle()
+	public void CameraFollowsAndTheRiseCircleSurroundsIt()
 	{
 		Register("Jon");
 		Match(Game.GameMode.Endless);
@@ -176,7 +176,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job13_NameTags()
+	public void NameTagsShowOtherPlayers()
 	{
 		Register("Kim");
 		using (new Bot("Lou"))
@@ -188,7 +188,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job14_Runes()
+	public void RunesArePickedUpWithSoundAndHelp()
 	{
 		Register("Max");
 		Match(Game.GameMode.Endless);
@@ -202,7 +202,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job15_Music()
+	public void MusicPlaysInTheMatchAndOnALoss()
 	{
 		Register("Ned");
 		using (new Bot("Oli"))
@@ -216,7 +216,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job16_Results()
+	public void ResultsShowThePlaceStatsAndGold()
 	{
 		Register("Pat");
 		Match(Game.GameMode.Royale);
@@ -234,7 +234,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job17_LeaveAndLostConnection()
+	public void LeavingAndLosingTheConnectionReturnToTheMenu()
 	{
 		Register("Quin");
 		Match(Game.GameMode.Endless);
@@ -255,7 +255,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job18_Analytics()
+	public void AnalyticsLogsRegisterAndAd()
 	{
 		Register("Ray");
 		Assert.Contains("FB event: fb_mobile_complete_registration fb_registration_method=new", Log);
@@ -264,7 +264,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job19_QuitAndOpenLink()
+	public void OpenLinkOpensAndEscapeQuits()
 	{
 		Register("Sid");
 		Get<OpenLink>("OpenLink").Open();
@@ -278,7 +278,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job20_LocalizedLabels()
+	public void LabelsAreLocalized()
 	{
 		Menu();
 		Frame();
@@ -287,7 +287,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job21_SceneEffects()
+	public void SceneEffectsRun()
 	{
 		Menu();
 		Wait(0.5f);
